@@ -40,10 +40,16 @@ namespace KPePersoServer
             return string.Join(",", valores.SelectMany(v => v as object[] ?? new[] { v }));
         }
 
-        private void Registra(string operacion, params object[] argumentos)
+        private void Escribe(string operacion, params object[] argumentos)
         {
             Console.WriteLine(operacion + " [" + usuario + "] " + Une(argumentos));
-            if (usuario == null && operacion != "ProgramLogin")
+        }
+
+        // ESCRIBE LA LLAMADA Y EXIGE LA SESION INICIADA
+        private void Registra(string operacion, params object[] argumentos)
+        {
+            Escribe(operacion, argumentos);
+            if (usuario == null)
             {
                 throw new FaultException("Sesión no iniciada");
             }
@@ -51,7 +57,7 @@ namespace KPePersoServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registra("ProgramLogin", pDataIN);
+            Escribe("ProgramLogin", pDataIN);
             string loUsuario = pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
             string loClave = pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
             pDataOUT = new object[0];

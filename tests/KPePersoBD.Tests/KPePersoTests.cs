@@ -49,6 +49,13 @@ namespace KPePersoBD.Tests
             return k;
         }
 
+        private void GuardaDatos(string proveedor)
+        {
+            object propietario = "";
+            int errores;
+            kpeperso.AS_ApplyUpdates(proveedor, "delta", -1, out errores, ref propietario);
+        }
+
         [Fact]
         public void ProgramLogin_AceptaYRechaza()
         {
@@ -78,9 +85,7 @@ namespace KPePersoBD.Tests
         [Fact]
         public void AS_GetProviderNames_NombraLosProveedoresConDatos()
         {
-            object propietario = "";
-            int errores;
-            kpeperso.AS_ApplyUpdates("NOMBRES", "delta", -1, out errores, ref propietario);
+            GuardaDatos("NOMBRES");
             Assert.Contains("NOMBRES", ((string)kpeperso.AS_GetProviderNames()).Split(','));
         }
 
@@ -183,9 +188,8 @@ namespace KPePersoBD.Tests
             Assert.Equal(1, kpeperso.Generic(DBNull.Value, out datosSalida));
             Assert.Equal(new object[] { "ana", null, "" }, datosSalida);
             Assert.Equal("PROV,", kpeperso.AS_DataRequest("PROV", DBNull.Value));
+            GuardaDatos("NULOS");
             object propietario = "";
-            int errores;
-            kpeperso.AS_ApplyUpdates("NULOS", "delta", -1, out errores, ref propietario);
             object parametros = DBNull.Value;
             int registros;
             Assert.Equal("delta", kpeperso.AS_GetRecords("NULOS", -1, out registros, 0, null, ref parametros, ref propietario));
@@ -195,9 +199,7 @@ namespace KPePersoBD.Tests
         [Fact]
         public void ConexionPerdida_EjecutarSQLYAS_GetRecordsIngresanDeNuevo()
         {
-            object propietario = "";
-            int errores;
-            kpeperso.AS_ApplyUpdates("RECONEXION", "delta", -1, out errores, ref propietario);
+            GuardaDatos("RECONEXION");
             KPePerso conRegistros = Ingresa();
             KPePerso conGeneric = Ingresa();
             kpeperso.AsignaEmpresa(new object[] { "EMP01" });
@@ -209,6 +211,7 @@ namespace KPePersoBD.Tests
             Assert.Equal(0, kpeperso.EjecutarSQL(new object[] { "select 1" }, out datosSalida, out txtError));
             Assert.Equal(new object[] { "ana", null, "select 1" }, datosSalida);
             object parametros = "";
+            object propietario = "";
             int registros;
             Assert.Equal("delta", conRegistros.AS_GetRecords("RECONEXION", -1, out registros, 0, "", ref parametros, ref propietario));
             COMException ex = Assert.Throws<COMException>(() => conGeneric.Generic(new object[] { "x" }, out datosSalida));
