@@ -10,7 +10,7 @@ namespace KPePersoBD
 
     public interface IKPePerso
     {
-        void Set_Appserver (string valueA, string valueB);
+        void Set_Appserver (string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);

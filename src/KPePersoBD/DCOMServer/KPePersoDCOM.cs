@@ -20,8 +20,8 @@ namespace KPePersoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -461,7 +461,7 @@ namespace KPePersoBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, g_valueB);
+            this.Set_Appserver(this.g_servidor, g_puerto);
             int ret = this.ProgramLogin(g_data_in,out g_data_out,out g_Txterror);
             if (ret == 1)
             {
@@ -469,11 +469,11 @@ namespace KPePersoBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKPePersoWCF>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new ServiceWrapper<IKPePersoWCF>(servidor, puerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
