@@ -14,7 +14,7 @@ namespace KPePersoBD
     {
         private IKPePersoWCF com;
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
         private object g_data_in;
@@ -126,7 +126,7 @@ namespace KPePersoBD
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -150,7 +150,7 @@ namespace KPePersoBD
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -174,7 +174,7 @@ namespace KPePersoBD
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -198,7 +198,7 @@ namespace KPePersoBD
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -223,7 +223,7 @@ namespace KPePersoBD
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -288,11 +288,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -311,11 +311,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -334,11 +334,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -360,11 +360,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -385,11 +385,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -409,11 +409,11 @@ namespace KPePersoBD
             }
             catch(System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch(System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (System.Exception e)
             {
