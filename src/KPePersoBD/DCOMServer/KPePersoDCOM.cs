@@ -236,10 +236,9 @@ namespace KPePersoBD
             try
             {
                 g_data_in = p_data_in;
-                object[] argumentos  = ((object[]) p_data_in);
-                object[] argumentos_1;
-                int ret = com.ProgramLogin(argumentos, out argumentos_1, out p_txtError);
-                p_data_out = argumentos_1;
+                object[] data_out;
+                int ret = com.ProgramLogin((object[]) p_data_in, out data_out, out p_txtError);
+                p_data_out = data_out;
                 return ret;
             }
             catch (System.ServiceModel.FaultException ex){
@@ -350,10 +349,9 @@ namespace KPePersoBD
         {
             try
             {
-            object[] pArrProgramaEve = (object[]) pArrPrograma;
-            object[] pDataOUT_1;
-            com.BuscarPathProgramaArreglo(pArrProgramaEve, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_1);
-                pDataOUT = pDataOUT_1;  
+                object[] arrDataOUT;
+                com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrDataOUT);
+                pDataOUT = arrDataOUT;
             }
             catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
@@ -376,9 +374,7 @@ namespace KPePersoBD
         {
             try
             {
-                object[] pDataINEve = (object[]) pDataIN;
-                int ret = com.GenerarRMT(pDataINEve);
-                return ret;
+                return com.GenerarRMT((object[]) pDataIN);
             }
             catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
@@ -401,8 +397,7 @@ namespace KPePersoBD
         {
             try
             {
-                object[] pDataINEve = (object[]) pDataIN;
-                com.AsignaEmpresa(pDataINEve);
+                com.AsignaEmpresa((object[]) pDataIN);
             }
             catch (System.ServiceModel.FaultException ex){
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
@@ -426,9 +421,8 @@ namespace KPePersoBD
             
             try
             {
-                object[] data_in = ((object[]) pDataIN);
                 object[] data_out;
-                int ret = com.EjecutarSQL(data_in, out data_out, out pStError);
+                int ret = com.EjecutarSQL((object[]) pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return ret;
             }
@@ -438,18 +432,16 @@ namespace KPePersoBD
             catch(System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] data_in = ((object[]) pDataIN);
                 object[] data_out;
-                int ret = com.EjecutarSQL(data_in, out data_out, out pStError);
+                int ret = com.EjecutarSQL((object[]) pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return ret;
             }
             catch(System.TimeoutException)
             {
                 InicializaServer();
-                object[] data_in = ((object[]) pDataIN);
                 object[] data_out;
-                int ret = com.EjecutarSQL(data_in, out data_out, out pStError);
+                int ret = com.EjecutarSQL((object[]) pDataIN, out data_out, out pStError);
                 pDataOUT = data_out;
                 return ret;
             }
